@@ -288,12 +288,12 @@ namespace MyTaipeiBus
                             using (StreamReader reader = new StreamReader(stream))
                             {
                                 string fileContent = reader.ReadToEnd();
-                                // Lines are split on "\r\n", the line ending
-                                // StreamWriter.WriteLine writes on this platform.
-                                string[] lines = fileContent.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                                // Lines are split on Environment.NewLine, the line ending
+                                // StreamWriter.WriteLine writes.
+                                string[] lines = fileContent.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
                                 // Every line equal to the held text is dropped, so duplicate
                                 // favourites are all removed together.
-                                strTemp = string.Join("\r\n", lines.Where(line => line != ((TextBlock)sender).Text).ToArray());
+                                strTemp = string.Join(Environment.NewLine, lines.Where(line => line != ((TextBlock)sender).Text).ToArray());
                             }
                         }
                     }

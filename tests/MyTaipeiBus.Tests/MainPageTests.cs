@@ -43,7 +43,12 @@ namespace MyTaipeiBus.Tests
         string Stored()
         {
             using (IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication())
-                return file.FileExists("MyFavoritBus.txt") ? new StreamReader(file.OpenFile("MyFavoritBus.txt", FileMode.Open)).ReadToEnd() : null;
+            {
+                if (!file.FileExists("MyFavoritBus.txt"))
+                    return null;
+                using (StreamReader reader = new StreamReader(file.OpenFile("MyFavoritBus.txt", FileMode.Open)))
+                    return reader.ReadToEnd();
+            }
         }
 
         void Save(string combination)
@@ -131,6 +136,21 @@ namespace MyTaipeiBus.Tests
             Tap("紅2+307");
             Assert.Equal(2, Tabs.Length);
             Assert.Equal(2, PivotRoot.SelectedIndex);
+        }
+
+        [Fact]
+        public void HoldingAFavouriteDeletesEveryEqualLineOnOkOnly()
+        {
+            Save("307");
+            Save("紅2");
+            Save("307");
+            Console.SetIn(new StringReader("cancel\nok\n"));
+            Finger.Hold(Find("307"));
+            Assert.Equal(new[] { "307", "紅2", "307" }, Favourites);
+            Assert.Equal(new[] { "307", "紅2", "307", "" }, Stored().Split(Environment.NewLine));
+            Finger.Hold(Find("307"));
+            Assert.Equal(new[] { "紅2" }, Favourites);
+            Assert.Equal(new[] { "紅2" }, Stored().Split(Environment.NewLine).Where(line => line != ""));
         }
 
         [Fact]
