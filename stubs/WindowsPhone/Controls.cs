@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -27,9 +28,21 @@ namespace System.Windows.Controls
 
     public class ItemsControl : FrameworkElement
     {
-        public List<object> Items { get; } = new List<object>();
+        public ItemCollection Items { get; } = new ItemCollection();
         public ItemContainerGenerator ItemContainerGenerator { get { return new ItemContainerGenerator(Items); } }
         public override IEnumerable<FrameworkElement> Kids { get { return Items.OfType<FrameworkElement>(); } }
+    }
+
+    /// <summary>As on the phone, an item whose name another item already has is refused.</summary>
+    public class ItemCollection : Collection<object>
+    {
+        protected override void InsertItem(int index, object item)
+        {
+            string name = (item as FrameworkElement)?.Name;
+            if (name != null && this.OfType<FrameworkElement>().Any(e => e.Name == name))
+                throw new ArgumentException("Value does not fall within the expected range.");
+            base.InsertItem(index, item);
+        }
     }
 
     /// <summary>Each item is its own container.</summary>
