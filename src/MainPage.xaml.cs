@@ -142,9 +142,9 @@ namespace MyTaipeiBus
                             PivotItem newItem = new PivotItem();
                             WebBrowser newWebBrowser = new WebBrowser();
                             newWebBrowser.Navigate(new Uri("http://pda.5284.com.tw/MQS/businfo2.jsp?routename=" + strSplitBus[i], UriKind.Absolute));
-                            // Names must be unique among pivot items; a route entered twice in one
-                            // combination gives two items with the same name.
-                            newItem.Name = "BUS" + strSplitBus[i];
+                            // Names must be unique among pivot items, so the position is part of
+                            // the name and a route entered twice gets two tabs.
+                            newItem.Name = "BUS" + i + "_" + strSplitBus[i];
                             newItem.Header = strSplitBus[i];
                             newItem.Content = newWebBrowser;
                             newWebBrowser.Navigating += new EventHandler<NavigatingEventArgs>(webBrowser_Navigating);

@@ -94,6 +94,9 @@ namespace MyTaipeiBus.Tests
             Assert.Equal(Visibility.Visible, Find("ProgBar").Visibility);
             Finger.Wait();
             Assert.Equal(Visibility.Collapsed, Find("ProgBar").Visibility);
+            Type("textBox1", "307+307+紅2");
+            Tap("button3");
+            Assert.Equal(3, Tabs.Length);
         }
 
         [Fact]
