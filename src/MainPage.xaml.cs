@@ -17,7 +17,7 @@ namespace MyTaipeiBus
     public partial class MainPage : PhoneApplicationPage
     {
         /// <summary>
-        /// Filled on page load and appended to again on each later load.
+        /// Filled anew on each page load.
         /// </summary>
         public List<string> tList = new List<string>();
         public string strCurrentBusList="";
@@ -66,6 +66,7 @@ namespace MyTaipeiBus
 
             // A comma is the separator, so route names must not contain commas.
             string[] strBus = strBuslist.Split(',');
+            tList.Clear();
             foreach (string buscode in strBus)
             {
                 tList.Add(buscode);
