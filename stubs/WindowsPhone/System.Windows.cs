@@ -179,8 +179,3 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs { }
 }
-
-// Imported by MainPage but not used there.
-namespace System.Windows.Documents { internal class Placeholder { } }
-namespace System.Windows.Ink { internal class Placeholder { } }
-namespace System.Windows.Media.Animation { internal class Placeholder { } }
